@@ -55,9 +55,6 @@ namespace WebControlLibraryX
             // instance and a new instance is created for each request.
             CurrentRecordChange += UpdateTextBox;
             ControlSizeChange += SetControlSize;
-            // SetControlSize reads the ControlSize getter, which casts mControlSize to byte and so
-            // needs that field to hold a value at this point.
-            SetControlSize();
             TotalRecordsChange += UpdateTextBox;
             TimerX.Elapsed += HandleTimerXElapsed;
 
@@ -72,6 +69,7 @@ namespace WebControlLibraryX
             {
                 RetrieveCache();
             }
+            SetControlSize();
         }
 
         //Cache functions
@@ -117,10 +115,11 @@ namespace WebControlLibraryX
             try
             {
                 mObjectName = string.Empty;
+                this.ControlSize = ControlSize;
                 if (ObjectX != null)
                 {
                     // Types are matched by exact runtime type name, so a subclass of DataSet,
-                    // DataTable or List<string> reaches the throw; only DictionaryBase and
+                    // DataTable or List<string> reaches the throw; only arrays, DictionaryBase and
                     // CollectionBase below are matched with "is" and so also accept derived types.
                     if (ObjectX.GetType().ToString() == typeof(DataSet).ToString())
                     { this.TotalRecords = (int)((DataSet)ObjectX).Tables.Count; } // dataset
@@ -134,7 +133,7 @@ namespace WebControlLibraryX
                     { this.TotalRecords = (int)((CollectionBase)ObjectX).Count; } //collectionbase
                     else if (ObjectX.GetType().ToString() == typeof(List<string>).ToString())
                     { this.TotalRecords = (int)((List<string>)ObjectX).Count; }  //list generic
-                    else if (ObjectX.GetType().ToString() == typeof(System.Array).ToString())
+                    else if (ObjectX is System.Array)
                     { this.TotalRecords = (int)((System.Array)ObjectX).GetLength(0); } // 1d array
                     else if (ObjectX is DictionaryBase)
                     { this.TotalRecords = (int)((DictionaryBase)ObjectX).Count; } // dictionarybase
@@ -149,7 +148,6 @@ namespace WebControlLibraryX
                     // clamps against TotalRecords and FirstIndex turns to 0 when TotalRecords is
                     // 0, so moving these lines above the type checks changes their results.
                     mObjectName = ObjectX.GetType().ToString();
-                    this.ControlSize = ControlSize;
                     this.RecordSkipOffset = RecordOffset;
                     if (ZeroBasedIndex == true) { this.FirstIndex = 0; } else { this.FirstIndex = 1; }
                     // The start position is the first index: 0 for zero-based data, 1 otherwise.
@@ -460,6 +458,9 @@ namespace WebControlLibraryX
                             // back inside the new range, e.g. going from 100 to 40 one-based
                             // records moves a current index of 75 to 40.
                             mTotalRecords = value;
+                            // LastIndex reads TotalRecords from the Cache, so the new total is
+                            // cached before the positions are compared with it.
+                            RefreshCache();
 
                             // mCurrentIndex is written directly here, so no CurrentRecordChange
                             // fires and no previous index is recorded; TotalRecordsChange below

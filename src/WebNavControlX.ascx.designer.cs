@@ -56,7 +56,7 @@ namespace WebControlLibraryX
             RecordPointerTextBox = new TextBox();
             RecordPointerTextBox.ID = "RecordPointerTextBox";
             RecordPointerTextBox.ToolTip = "TextBox that displays current & total records. Internally the values may be different depending on whether the data object is ones based or zero based. Extremely large numbers may display 'Limit' when the display is unable to contain all the digits, but internally the values are stored.";
-            RecordPointerTextBox.Attributes["style"] = "text-align: center";
+            RecordPointerTextBox.Attributes["style"] = "text-align: center;";
             RecordPointerTextBox.Width = Unit.Pixel(126);
             RecordPointerTextBox.Height = Unit.Pixel(20);
             RecordPointerTextBox.BackColor = Color.FromArgb(225, 255, 225);
