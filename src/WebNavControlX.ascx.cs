@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
 using System.Web;
+using System.Web.Caching;
 using System.Web.Security;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
@@ -37,6 +38,7 @@ namespace WebControlLibraryX
         const byte Medium = 2;
         const byte Large = 3;
         const byte MaxDisplaySize = 19;
+        static readonly TimeSpan CacheTimeout = TimeSpan.FromMinutes(20); // as an idle session
 
         //control event handlers
         public event CurrentRecordChangeEventHandler CurrentRecordChange;
@@ -76,36 +78,47 @@ namespace WebControlLibraryX
         protected void RefreshCache()
         {
            // Only non-null fields are written, so a key already in the Cache keeps its older value
-           // when its field is null. The Cache is the application-wide ASP.NET cache under fixed
-           // key names, so every instance of this control reads and writes the same entries.
-           if (mObjectName != null) {Cache.Insert("mObjectName", mObjectName);}
-            if (mTotalRecords != null) {Cache.Insert("mTotalRecords", mTotalRecords);}
-            if (mFirstIndex != null) { Cache.Insert("mFirstIndex", mFirstIndex); }
-            if (mCurrentIndex != null) { Cache.Insert("mCurrentIndex", mCurrentIndex); }
-            if (mPreviousIndex != null) { Cache.Insert("mPreviousIndex", mPreviousIndex); }
-            if (mRecordSkipOffset != null) { Cache.Insert("mRecordSkipOffset", mRecordSkipOffset); }
-            if (mControlSize != null) { Cache.Insert("mControlSize", mControlSize); }
-            if (mScrollSpeed != null) { Cache.Insert("mScrollSpeed", mScrollSpeed); }
-            if (mScrollDelay != null) { Cache.Insert("mScrollDelay", mScrollDelay); }
-            if (mPrimaryDelay != null) { Cache.Insert("mPrimaryDelay", mPrimaryDelay); }
-            if (mSecondaryDelay != null) { Cache.Insert("mSecondaryDelay", mSecondaryDelay); }
+           // when its field is null. The Cache is application-wide, so each key starts with this
+           // instance's CacheKey, and an entry unread for CacheTimeout is dropped.
+           if (mObjectName != null) {Cache.Insert(CacheKey + "mObjectName", mObjectName, null, Cache.NoAbsoluteExpiration, CacheTimeout);}
+            if (mTotalRecords != null) {Cache.Insert(CacheKey + "mTotalRecords", mTotalRecords, null, Cache.NoAbsoluteExpiration, CacheTimeout);}
+            if (mFirstIndex != null) { Cache.Insert(CacheKey + "mFirstIndex", mFirstIndex, null, Cache.NoAbsoluteExpiration, CacheTimeout); }
+            if (mCurrentIndex != null) { Cache.Insert(CacheKey + "mCurrentIndex", mCurrentIndex, null, Cache.NoAbsoluteExpiration, CacheTimeout); }
+            if (mPreviousIndex != null) { Cache.Insert(CacheKey + "mPreviousIndex", mPreviousIndex, null, Cache.NoAbsoluteExpiration, CacheTimeout); }
+            if (mRecordSkipOffset != null) { Cache.Insert(CacheKey + "mRecordSkipOffset", mRecordSkipOffset, null, Cache.NoAbsoluteExpiration, CacheTimeout); }
+            if (mControlSize != null) { Cache.Insert(CacheKey + "mControlSize", mControlSize, null, Cache.NoAbsoluteExpiration, CacheTimeout); }
+            if (mScrollSpeed != null) { Cache.Insert(CacheKey + "mScrollSpeed", mScrollSpeed, null, Cache.NoAbsoluteExpiration, CacheTimeout); }
+            if (mScrollDelay != null) { Cache.Insert(CacheKey + "mScrollDelay", mScrollDelay, null, Cache.NoAbsoluteExpiration, CacheTimeout); }
+            if (mPrimaryDelay != null) { Cache.Insert(CacheKey + "mPrimaryDelay", mPrimaryDelay, null, Cache.NoAbsoluteExpiration, CacheTimeout); }
+            if (mSecondaryDelay != null) { Cache.Insert(CacheKey + "mSecondaryDelay", mSecondaryDelay, null, Cache.NoAbsoluteExpiration, CacheTimeout); }
+        }
+
+        // Made on this instance's first request and carried in its view state, so two users, two
+        // windows or two navigators on one page each keep their own entries.
+        protected string CacheKey
+        {
+            get
+            {
+                if (ViewState["CacheKey"] == null) { ViewState["CacheKey"] = Guid.NewGuid().ToString(); }
+                return (string)ViewState["CacheKey"];
+            }
         }
 
         protected void RetrieveCache()
         {
             // The Convert methods turn a missing (null) entry into "", 0 or false, so after a
             // postback every field is non-null even for keys never cached.
-            mObjectName = Convert.ToString(Cache["mObjectName"]);
-            mTotalRecords = Convert.ToInt32(Cache["mTotalRecords"]);
-            mFirstIndex = Convert.ToByte(Cache["mFirstIndex"]);
-            mCurrentIndex = Convert.ToInt32(Cache["mCurrentIndex"]);
-            mPreviousIndex = Convert.ToInt32(Cache["mPreviousIndex"]);
-            mRecordSkipOffset = Convert.ToByte(Cache["mRecordSkipOffset"]);
-            mControlSize = Convert.ToByte(Cache["mControlSize"]);
-            mScrollSpeed = Convert.ToByte(Cache["mScrollSpeed"]);
-            mScrollDelay = Convert.ToInt16(Cache["mScrollDelay"]);
-            mPrimaryDelay = Convert.ToBoolean(Cache["mPrimaryDelay"]);
-            mSecondaryDelay = Convert.ToBoolean(Cache["mSecondaryDelay"]);
+            mObjectName = Convert.ToString(Cache[CacheKey + "mObjectName"]);
+            mTotalRecords = Convert.ToInt32(Cache[CacheKey + "mTotalRecords"]);
+            mFirstIndex = Convert.ToByte(Cache[CacheKey + "mFirstIndex"]);
+            mCurrentIndex = Convert.ToInt32(Cache[CacheKey + "mCurrentIndex"]);
+            mPreviousIndex = Convert.ToInt32(Cache[CacheKey + "mPreviousIndex"]);
+            mRecordSkipOffset = Convert.ToByte(Cache[CacheKey + "mRecordSkipOffset"]);
+            mControlSize = Convert.ToByte(Cache[CacheKey + "mControlSize"]);
+            mScrollSpeed = Convert.ToByte(Cache[CacheKey + "mScrollSpeed"]);
+            mScrollDelay = Convert.ToInt16(Cache[CacheKey + "mScrollDelay"]);
+            mPrimaryDelay = Convert.ToBoolean(Cache[CacheKey + "mPrimaryDelay"]);
+            mSecondaryDelay = Convert.ToBoolean(Cache[CacheKey + "mSecondaryDelay"]);
         }
 
         //control access methods
@@ -329,11 +342,11 @@ namespace WebControlLibraryX
             {
                 // The getter reads the Cache, not mCurrentIndex, so a value set on the field
                 // without RefreshCache is not seen here.
-                if (Cache["mCurrentIndex"] == null)
+                if (Cache[CacheKey + "mCurrentIndex"] == null)
                 {
                     return null;
                 }
-                return (Convert.ToInt32(Cache["mCurrentIndex"]));
+                return (Convert.ToInt32(Cache[CacheKey + "mCurrentIndex"]));
             }
             set
             {
@@ -383,7 +396,7 @@ namespace WebControlLibraryX
         {
             // The cast unboxes the cached object directly, so the entry must exist and be a boxed
             // int.
-            get { return (int)Cache["mPreviousIndex"]; }
+            get { return (int)Cache[CacheKey + "mPreviousIndex"]; }
             set
             {
                 try
@@ -424,13 +437,13 @@ namespace WebControlLibraryX
             {
                 // Read from the Cache, so this returns null until a positive total has been
                 // cached.
-                if (Cache["mTotalRecords"] == null)
+                if (Cache[CacheKey + "mTotalRecords"] == null)
                 {
                     return null;
                 }
                 else
                 {
-                    return (int)Cache["mTotalRecords"];
+                    return (int)Cache[CacheKey + "mTotalRecords"];
                 }
             }
             set
@@ -441,8 +454,9 @@ namespace WebControlLibraryX
                     // skips RefreshCache, so the Cache keeps its previous total.
                     if (value <= 0) { mTotalRecords = 0; throw new IndexOutOfRangeException(); }
 
-                    // The first positive value is taken as is.
-                    if (mTotalRecords == null)
+                    // The first positive value is taken as is, as is one that follows a 0 (a refused
+                    // total, or a postback that found no total in the Cache).
+                    if (mTotalRecords == null || mTotalRecords <= 0)
                     {
                         mTotalRecords = value;
                     }
@@ -689,7 +703,9 @@ namespace WebControlLibraryX
                     {
                         if ((PrimaryDelay == false) | (f_execute == true))
                         {
-                            if (mObjectName != null)
+                            // CurrentIndex is null while no position is cached, e.g. after a null
+                            // object was bound, and then no button moves.
+                            if (mObjectName != null && CurrentIndex != null)
                             {
                                 // The previous index is recorded before the move; the CurrentIndex
                                 // setter below records it again from the old value.

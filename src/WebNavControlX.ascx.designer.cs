@@ -36,6 +36,9 @@ namespace WebControlLibraryX
 
         private void BuildControlTree()
         {
+            // A page holds only one ScriptManager, so where the page already has one (the host's,
+            // or a first navigator's) this control uses it and adds none of its own.
+            ScriptManager pageScriptManager = ScriptManager.GetCurrent(Page);
             ScriptManagerX = new ScriptManager();
             ScriptManagerX.ID = "ScriptManagerX";
             ScriptManagerX.EnablePageMethods = true;
@@ -106,7 +109,7 @@ namespace WebControlLibraryX
             UpdatePanelX.ID = "UpdatePanelX";
             UpdatePanelX.UpdateMode = UpdatePanelUpdateMode.Conditional;
             UpdatePanelX.ContentTemplateContainer.Controls.Add(Div1);
-            UpdatePanelX.Triggers.Add(CreateTrigger("ScriptManagerX", "PreRender"));
+            UpdatePanelX.Triggers.Add(CreateTrigger(pageScriptManager == null ? "ScriptManagerX" : pageScriptManager.UniqueID, "PreRender"));
             UpdatePanelX.Triggers.Add(CreateTrigger("FirstRecordButton", "Click"));
             UpdatePanelX.Triggers.Add(CreateTrigger("NextRecordButton", "Click"));
             UpdatePanelX.Triggers.Add(CreateTrigger("FastForwardButton", "Click"));
@@ -114,7 +117,7 @@ namespace WebControlLibraryX
             UpdatePanelX.Triggers.Add(CreateTrigger("PreviousRecordButton", "Click"));
             UpdatePanelX.Triggers.Add(CreateTrigger("LastRecordButton", "Click"));
 
-            Controls.Add(ScriptManagerX);
+            if (pageScriptManager == null) { Controls.Add(ScriptManagerX); } else { ScriptManagerX = pageScriptManager; }
             Controls.Add(UpdatePanelX);
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using NameSpaceX;
 using Xunit;
@@ -76,6 +77,9 @@ namespace WebNavControlX.Tests
             Assert.Matches("width: ?470px; ?height: ?45px", page.Html);
             page.Click("NextRecordButton");
             Assert.Contains("NavX_NavControlPanel", page.Html);
+            page.PostBack("TestPage.aspx?total=6");
+            Assert.Equal("1  of   6", page.TextBox);
+            Assert.Empty(page.Alerts);
         }
 
         [Fact]
@@ -100,6 +104,32 @@ namespace WebNavControlX.Tests
                 page.Click(step[0]);
                 Assert.Equal(step[1] + " " + step[2], page.TextBox + " " + Regex.Match(page.Html, "Record: (\\w+)").Groups[1].Value);
             }
+        }
+
+        [Fact]
+        public void NavigateKeepsEachPageViewsOwnPosition()
+        {
+            HostPage first = Site.Open("Default.aspx");
+            first.Click("NextRecordButton");
+            HostPage second = Site.Open("Default.aspx");
+            second.Click("LastRecordButton");
+
+            first.Click("NextRecordButton");
+
+            Assert.Equal("3  of   7", first.TextBox);
+            Assert.Equal("7  of   7", second.TextBox);
+        }
+
+        [Fact]
+        public void NavigateTwoNavigatorsOnOnePageEachOnItsOwnRecords()
+        {
+            HostPage page = Site.Open("TwoNavigators.aspx");
+
+            page.Click("NavY$NextRecordButton");
+            page.Click("NavX$NextRecordButton");
+
+            var boxes = Regex.Matches(page.Html, "value=\"([^\"]*)\" maxlength").Cast<Match>().Select(m => m.Groups[1].Value);
+            Assert.Equal(new[] { "2  of   5", "2  of   9" }, boxes);
         }
 
         [Fact]

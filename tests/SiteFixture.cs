@@ -94,13 +94,15 @@ namespace WebNavControlX.Tests
                 .Cast<Match>().ToDictionary(m => m.Groups[1].Value, m => m.Groups[2].Value);
             if (button != null)
             {
-                form["NavX$" + button + ".x"] = "5";
-                form["NavX$" + button + ".y"] = "5";
+                // A button name without its navigator's ID is one of NavX's.
+                button = button.Contains("$") ? button : "NavX$" + button;
+                form[button + ".x"] = "5";
+                form[button + ".y"] = "5";
             }
             var request = new HttpRequestMessage(HttpMethod.Post, url ?? Action);
             if (async)
             {
-                form["NavX$ScriptManagerX"] = "NavX$UpdatePanelX|NavX$" + button;
+                form["NavX$ScriptManagerX"] = "NavX$UpdatePanelX|" + button;
                 form["__ASYNCPOST"] = "true";
                 request.Headers.Add("X-MicrosoftAjax", "Delta=true");
             }
