@@ -135,23 +135,23 @@ namespace WebControlLibraryX
                     // DataTable or List<string> reaches the throw; only arrays, DictionaryBase and
                     // CollectionBase below are matched with "is" and so also accept derived types.
                     if (ObjectX.GetType().ToString() == typeof(DataSet).ToString())
-                    { this.TotalRecords = (int)((DataSet)ObjectX).Tables.Count; } // dataset
+                    { this.TotalRecords = ((DataSet)ObjectX).Tables.Count; } // dataset
                     else if (ObjectX.GetType().ToString() == typeof(DataTable).ToString())
-                    { this.TotalRecords = (int)((DataTable)ObjectX).Rows.Count; } // datatable
+                    { this.TotalRecords = ((DataTable)ObjectX).Rows.Count; } // datatable
                     else if (ObjectX.GetType().ToString() == typeof(DataRow).ToString())
-                    { this.TotalRecords = (int)((DataRow)ObjectX).ItemArray.Length; } // datarow
+                    { this.TotalRecords = ((DataRow)ObjectX).ItemArray.Length; } // datarow
                     else if (ObjectX.GetType().ToString() == typeof(string[]).ToString())
-                    { this.TotalRecords = (int)((string[])ObjectX).GetUpperBound(0) + 1; } // string1darray
+                    { this.TotalRecords = ((string[])ObjectX).GetUpperBound(0) + 1; } // string1darray
                     else if (ObjectX.GetType().ToString() == typeof(CollectionBase).ToString())
-                    { this.TotalRecords = (int)((CollectionBase)ObjectX).Count; } //collectionbase
+                    { this.TotalRecords = ((CollectionBase)ObjectX).Count; } //collectionbase
                     else if (ObjectX.GetType().ToString() == typeof(List<string>).ToString())
-                    { this.TotalRecords = (int)((List<string>)ObjectX).Count; }  //list generic
+                    { this.TotalRecords = ((List<string>)ObjectX).Count; }  //list generic
                     else if (ObjectX is System.Array)
-                    { this.TotalRecords = (int)((System.Array)ObjectX).GetLength(0); } // 1d array
+                    { this.TotalRecords = ((System.Array)ObjectX).GetLength(0); } // 1d array
                     else if (ObjectX is DictionaryBase)
-                    { this.TotalRecords = (int)((DictionaryBase)ObjectX).Count; } // dictionarybase
+                    { this.TotalRecords = ((DictionaryBase)ObjectX).Count; } // dictionarybase
                     else if (ObjectX is CollectionBase)
-                    { this.TotalRecords = (int)((CollectionBase)ObjectX).Count; } // collection2dbase
+                    { this.TotalRecords = ((CollectionBase)ObjectX).Count; } // collection2dbase
                     else
                     {
                         throw new ArgumentException("Unable to handle data object presented for new instance.");
@@ -164,7 +164,7 @@ namespace WebControlLibraryX
                     this.RecordSkipOffset = RecordOffset;
                     if (ZeroBasedIndex == true) { this.FirstIndex = 0; } else { this.FirstIndex = 1; }
                     // The start position is the first index: 0 for zero-based data, 1 otherwise.
-                    this.CurrentIndex = (int)this.FirstIndex;
+                    this.CurrentIndex = this.FirstIndex;
                 }
                 else
                 {
@@ -346,7 +346,7 @@ namespace WebControlLibraryX
                 {
                     return null;
                 }
-                return (Convert.ToInt32(Cache[CacheKey + "mCurrentIndex"]));
+                return Convert.ToInt32(Cache[CacheKey + "mCurrentIndex"]);
             }
             set
             {
@@ -407,7 +407,7 @@ namespace WebControlLibraryX
                     {
                         if (value < FirstIndex)
                         {
-                            mPreviousIndex = (int)FirstIndex;
+                            mPreviousIndex = FirstIndex;
                         }
                         else if (value > LastIndex)
                         {
@@ -500,7 +500,7 @@ namespace WebControlLibraryX
                     // The cache is refreshed before the event so UpdateTextBox reads the new
                     // total.
                     RefreshCache();
-                    if ((TotalRecordsChange != null))
+                    if (TotalRecordsChange != null)
                     {
                         TotalRecordsChange();
                     }
@@ -625,7 +625,7 @@ namespace WebControlLibraryX
                 TimerX.Elapsed += HandleTimerXElapsed;
                 // The interval comes from ScrollDelay, so the getter cast needs mScrollDelay to be
                 // set before the timer starts.
-                TimerX.Interval = (double)ScrollDelay;
+                TimerX.Interval = ScrollDelay;
                 // System.Timers.Timer raises Elapsed on a thread-pool thread, not on the request
                 // thread.
                 TimerX.Start();
