@@ -255,7 +255,7 @@ namespace WebControlLibraryX
                         // A byte holds at most 255, so large totals store byte.MaxValue. Totals of
                         // 256 to 32767 reach Convert.ToByte, which throws OverflowException,
                         // handled below.
-                        if (TotalRecords > 32767)
+                        if (TotalRecords > short.MaxValue)
                         {
                             mRecordSkipOffset = byte.MaxValue;
                         }

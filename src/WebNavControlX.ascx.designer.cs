@@ -66,7 +66,7 @@ namespace WebControlLibraryX
             RecordPointerTextBox.BorderStyle = BorderStyle.Ridge;
             RecordPointerTextBox.EnableTheming = false;
             RecordPointerTextBox.BorderColor = Color.FromArgb(153, 153, 153);
-            RecordPointerTextBox.MaxLength = 19;
+            RecordPointerTextBox.MaxLength = MaxDisplaySize;
             RecordPointerTextBox.ReadOnly = true;
             RecordPointerTextBox.Wrap = false;
             RecordPointerTextBox.Font.Size = FontUnit.Small;
