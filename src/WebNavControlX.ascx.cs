@@ -309,25 +309,25 @@ namespace WebControlLibraryX
         {
             get
             {
-                int f_temp;
+                int f_lastIndex;
                 try
                 {
                     if (TotalRecords <= 0)
                     {
-                        f_temp = 0;
+                        f_lastIndex = 0;
                     }
                     else
                     {
                         // Last index is total plus first index minus one, e.g. 50 records give 49
                         // when zero-based and 50 when one-based.
-                        f_temp = (TotalRecords.Value + (FirstIndex - 1));
+                        f_lastIndex = (TotalRecords.Value + (FirstIndex - 1));
                     }
                 }
-                catch (IndexOutOfRangeException ex) { MessageControl.ErrMsgX(ex, "", true); f_temp = 0; }
-                catch (OverflowException ex) { MessageControl.ErrMsgX(ex, "", true); f_temp = 0; }
-                catch (ApplicationException ex) { MessageControl.ErrMsgX(ex, "", true); f_temp = 0; }
+                catch (IndexOutOfRangeException ex) { MessageControl.ErrMsgX(ex, "", true); f_lastIndex = 0; }
+                catch (OverflowException ex) { MessageControl.ErrMsgX(ex, "", true); f_lastIndex = 0; }
+                catch (ApplicationException ex) { MessageControl.ErrMsgX(ex, "", true); f_lastIndex = 0; }
 
-                return f_temp;
+                return f_lastIndex;
             }
 
         }
@@ -516,17 +516,17 @@ namespace WebControlLibraryX
         public void UpdateTextBox()
         {
 
-            string t_temp;
+            string f_display;
             try
             {
                 // checkzero is 1 for zero-based data and 0 for one-based, so the display is always
                 // one-based, e.g. zero-based index 0 of 25 records shows "1  of   25".
                 byte checkzero = Convert.ToByte(1 - FirstIndex);
-                t_temp = Convert.ToString(CurrentIndex + checkzero) + "  of   " + Convert.ToString(TotalRecords);
+                f_display = Convert.ToString(CurrentIndex + checkzero) + "  of   " + Convert.ToString(TotalRecords);
                 // Text longer than MaxDisplaySize (19, the same as the text box MaxLength)
                 // replaces the total with "Limit"; the stored values are unchanged.
-                if (t_temp.Length > MaxDisplaySize) { t_temp = Convert.ToString(CurrentIndex + checkzero) + "  of   Limit"; }
-                RecordPointerTextBox.Text = t_temp;
+                if (f_display.Length > MaxDisplaySize) { f_display = Convert.ToString(CurrentIndex + checkzero) + "  of   Limit"; }
+                RecordPointerTextBox.Text = f_display;
                 // UpdatePanelX uses conditional update mode, so the new text reaches the browser
                 // in a partial update only because Update is called here.
                 UpdatePanelX.Update();

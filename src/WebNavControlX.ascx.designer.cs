@@ -25,7 +25,7 @@ namespace WebControlLibraryX
         protected ImageButton LastRecordButton;
         protected HtmlGenericControl DivLastRecordButton;
         protected Panel NavControlPanel;
-        protected HtmlGenericControl Div1;
+        protected HtmlGenericControl DivNavControlPanel;
         protected UpdatePanel UpdatePanelX;
 
         protected override void OnInit(EventArgs e)
@@ -103,12 +103,12 @@ namespace WebControlLibraryX
             NavControlPanel.Controls.Add(DivLastRecordButton);
             NavControlPanel.Load += Page_Load;
 
-            Div1 = CreateDiv("Div1", "position: absolute; left: 0px; top: 0px; width: 373px", NavControlPanel);
+            DivNavControlPanel = CreateDiv("DivNavControlPanel", "position: absolute; left: 0px; top: 0px; width: 373px", NavControlPanel);
 
             UpdatePanelX = new UpdatePanel();
             UpdatePanelX.ID = "UpdatePanelX";
             UpdatePanelX.UpdateMode = UpdatePanelUpdateMode.Conditional;
-            UpdatePanelX.ContentTemplateContainer.Controls.Add(Div1);
+            UpdatePanelX.ContentTemplateContainer.Controls.Add(DivNavControlPanel);
             UpdatePanelX.Triggers.Add(CreateTrigger(pageScriptManager == null ? "ScriptManagerX" : pageScriptManager.UniqueID, "PreRender"));
             UpdatePanelX.Triggers.Add(CreateTrigger("FirstRecordButton", "Click"));
             UpdatePanelX.Triggers.Add(CreateTrigger("NextRecordButton", "Click"));
