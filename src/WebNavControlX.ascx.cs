@@ -710,9 +710,8 @@ namespace WebControlLibraryX
                                 // The previous index is recorded before the move; the CurrentIndex
                                 // setter below records it again from the old value.
                                 PreviousIndex = (int)CurrentIndex;
-                                // Buttons are told apart by comparing hash codes of the sender and
-                                // each field.
-                                if (sender.GetHashCode() == FirstRecordButton.GetHashCode())
+                                // Buttons are told apart by comparing the sender with each field.
+                                if (sender == FirstRecordButton)
                                 {
                                     // Guards like this skip assignments that would not move the
                                     // index, so no change event fires for them.
@@ -721,14 +720,14 @@ namespace WebControlLibraryX
                                         CurrentIndex = FirstIndex;
                                     }
                                 }
-                                else if (sender.GetHashCode() == NextRecordButton.GetHashCode())
+                                else if (sender == NextRecordButton)
                                 {
                                     if (CurrentIndex < LastIndex)
                                     {
                                         CurrentIndex = CurrentIndex + 1;
                                     }
                                 }
-                                else if (sender.GetHashCode() == FastForwardButton.GetHashCode())
+                                else if (sender == FastForwardButton)
                                 {
                                     // When the skip reaches past the end, the index jumps to the
                                     // last record, e.g. with 100 records, an offset of 15 and
@@ -755,7 +754,7 @@ namespace WebControlLibraryX
                                         CurrentIndex = CurrentIndex + RecordSkipOffset;
                                     }
                                 }
-                                else if (sender.GetHashCode() == FastReverseButton.GetHashCode())
+                                else if (sender == FastReverseButton)
                                 {
                                     // Going back from at or below the offset would pass the start,
                                     // so the index goes to the first record, e.g. 12 with an
@@ -772,14 +771,14 @@ namespace WebControlLibraryX
                                         CurrentIndex = CurrentIndex - RecordSkipOffset;
                                     }
                                 }
-                                else if (sender.GetHashCode() == PreviousRecordButton.GetHashCode())
+                                else if (sender == PreviousRecordButton)
                                 {
                                     if (CurrentIndex > FirstIndex)
                                     {
                                         CurrentIndex = CurrentIndex - 1;
                                     }
                                 }
-                                else if (sender.GetHashCode() == LastRecordButton.GetHashCode())
+                                else if (sender == LastRecordButton)
                                 {
                                     if (CurrentIndex != LastIndex)
                                     {
