@@ -1085,7 +1085,7 @@ namespace WebControlLibraryX
             HandleButtonDown(sender, e);
         }
 
-        protected void FastForwardButton_Click(object sender, EventArgs e)
+        protected void FastForwardButton_Click(object sender, ImageClickEventArgs e)
         {
             HandleButtonDown(sender, e);
         }
