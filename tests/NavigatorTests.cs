@@ -7,7 +7,8 @@ using Xunit;
 
 namespace WebNavControlX.Tests
 {
-    // One test a job of ../shared/JOBS.md, then the rules and error paths those jobs rest on.
+    // One test for each thing the control does for its host page, then the rules and error paths
+    // those rest on.
     [Collection("site")]
     public class NavigatorTests
     {
